@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading;
 using printCardOCX;
@@ -21,7 +22,8 @@ public class printCardTests
     static string[] Print(printCard card, bool landscape = true)
     {
         File.Delete(Output);
-        card.PrintCard(Printer, 1, landscape);
+        ManualResetEvent release = FinalizerHold.Start();
+        try { card.PrintCard(Printer, 1, landscape); } finally { release.Set(); }
         var wait = Stopwatch.StartNew();
         while (Lpstat().Length > 0 || !File.Exists(Output))
         {
@@ -29,6 +31,28 @@ public class printCardTests
             Thread.Sleep(100);
         }
         return File.ReadAllText(Output).Split(new[] { "%%Page: " }, StringSplitOptions.None).Skip(1).ToArray();
+    }
+
+    // libgdiplus writes a page's pictures into the PostScript only when the page ends, from the bitmaps that
+    // PrintPage1 leaves to the finalizer: a collection in between frees them and crashes cairo_show_page.
+    // So the finalizer thread waits in this object's finalizer while a card prints.
+    class FinalizerHold
+    {
+        readonly ManualResetEvent entered, release;
+        FinalizerHold(ManualResetEvent entered, ManualResetEvent release) { this.entered = entered; this.release = release; }
+        ~FinalizerHold() { entered.Set(); release.WaitOne(); }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void Drop(ManualResetEvent entered, ManualResetEvent release) => new FinalizerHold(entered, release);
+
+        public static ManualResetEvent Start()
+        {
+            var entered = new ManualResetEvent(false);
+            var release = new ManualResetEvent(false);
+            Drop(entered, release);
+            while (!entered.WaitOne(10)) GC.Collect();
+            return release;
+        }
     }
 
     static string Lpstat()
@@ -44,9 +68,10 @@ public class printCardTests
     static string Png(int width, int height)
     {
         using (var bmp = new Bitmap(width, height))
+        using (var graphics = Graphics.FromImage(bmp))
         using (var stream = new MemoryStream())
         {
-            Graphics.FromImage(bmp).Clear(Color.Red);
+            graphics.Clear(Color.Red);
             bmp.Save(stream, ImageFormat.Png);
             return Convert.ToBase64String(stream.ToArray());
         }
