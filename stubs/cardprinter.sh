@@ -3,7 +3,7 @@
 # is not running and adds the CUPS queue CardPrinter, whose device is a file that
 # holds, byte for byte, the PostScript of the last card printed. Running it twice is harmless.
 set -euo pipefail
-out=${CARDPRINTER_OUT:-/tmp/CardPrinter.ps}
+out=/tmp/CardPrinter.ps
 conf=/etc/cups/cups-files.conf
 grep -q '^FileDevice Yes' "$conf" || { echo 'FileDevice Yes' >> "$conf"; pkill -x cupsd || true; while pgrep -x cupsd > /dev/null; do sleep 0.2; done; }
 pgrep -x cupsd > /dev/null || cupsd
