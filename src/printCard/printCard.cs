@@ -303,18 +303,21 @@ namespace printCardOCX
                             Image image = BytesToBitmap(obj.Content);
                             Bitmap png = KiRotate(new Bitmap(image), obj.Rotate, Color.Transparent);
                             e.Graphics.DrawImage(png, new RectangleF(obj.x, obj.y, obj.width, obj.height));
+                            png.Dispose();
                         }
                         else if (obj.type == 2)
                         {
                             Image image = QRCode(obj.Content);
                             Bitmap png = KiRotate(new Bitmap(image), obj.Rotate, Color.Transparent);
                             e.Graphics.DrawImage(png, new RectangleF(obj.x, obj.y, obj.width, obj.height));
+                            png.Dispose();
                         }
                         else if (obj.type == 3)
                         {
                             Image image = Barcode(obj.Content, obj.typecode);
                             Bitmap png = KiRotate(new Bitmap(image), obj.Rotate, Color.Transparent);
                             e.Graphics.DrawImage(png, new RectangleF(obj.x, obj.y, obj.width, obj.height));
+                            png.Dispose();
                         }
                     }
                     objfront.Clear();
@@ -340,12 +343,14 @@ namespace printCardOCX
                             Image image = BytesToBitmap(obj.Content);
                             Bitmap png = KiRotate(new Bitmap(image), obj.Rotate, Color.Transparent);
                             e.Graphics.DrawImage(png, new RectangleF(obj.x, obj.y, obj.width, obj.height));
+                            png.Dispose();
                         }
                         else if (obj.type == 2)
                         {
                             Image image = QRCode(obj.Content);
                             Bitmap png = KiRotate(new Bitmap(image), obj.Rotate, Color.Transparent);
                             e.Graphics.DrawImage(png, new RectangleF(obj.x, obj.y, obj.width, obj.height));
+                            png.Dispose();
 
                         }
                         else if (obj.type == 3)
@@ -353,6 +358,7 @@ namespace printCardOCX
                             Image image = Barcode(obj.Content,obj.typecode);
                             Bitmap png = KiRotate(new Bitmap(image), obj.Rotate, Color.Transparent);
                             e.Graphics.DrawImage(png, new RectangleF(obj.x, obj.y, obj.width, obj.height));
+                            png.Dispose();
                         }
                     }
                     objback.Clear();
@@ -450,7 +456,7 @@ namespace printCardOCX
             {
                 byte[] array = Convert.FromBase64String(st);
                 memoryStream = new System.IO.MemoryStream(array);
-                Image image = Image.FromStream(memoryStream);
+                Image image = new Bitmap(Image.FromStream(memoryStream));
                 memoryStream.Close();
                 memoryStream.Dispose();
                 return image;

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading;
 using printCardOCX;
@@ -18,12 +17,15 @@ public class printCardTests
     const string Printer = "CardPrinter";
     const string Output = "/tmp/CardPrinter.ps"; // the queue's file device, see stubs/cardprinter.sh
 
-    // Prints through the control as a page's script does and returns the PostScript pages CardPrinter received.
+    // Prints through the control as a page's script does, while the garbage collector runs as it may in the
+    // page's process, and returns the PostScript pages CardPrinter received.
     static string[] Print(printCard card, bool landscape = true)
     {
         File.Delete(Output);
-        ManualResetEvent release = FinalizerHold.Start();
-        try { card.PrintCard(Printer, 1, landscape); } finally { release.Set(); }
+        var printed = new ManualResetEvent(false);
+        var collector = new Thread(() => { while (!printed.WaitOne(0)) { GC.Collect(); GC.WaitForPendingFinalizers(); } });
+        collector.Start();
+        try { card.PrintCard(Printer, 1, landscape); } finally { printed.Set(); collector.Join(); }
         var wait = Stopwatch.StartNew();
         while (Lpstat().Length > 0 || !File.Exists(Output))
         {
@@ -31,28 +33,6 @@ public class printCardTests
             Thread.Sleep(100);
         }
         return File.ReadAllText(Output).Split(new[] { "%%Page: " }, StringSplitOptions.None).Skip(1).ToArray();
-    }
-
-    // libgdiplus writes a page's pictures into the PostScript only when the page ends, from the bitmaps that
-    // PrintPage1 leaves to the finalizer: a collection in between frees them and crashes cairo_show_page.
-    // So the finalizer thread waits in this object's finalizer while a card prints.
-    class FinalizerHold
-    {
-        readonly ManualResetEvent entered, release;
-        FinalizerHold(ManualResetEvent entered, ManualResetEvent release) { this.entered = entered; this.release = release; }
-        ~FinalizerHold() { entered.Set(); release.WaitOne(); }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        static void Drop(ManualResetEvent entered, ManualResetEvent release) => new FinalizerHold(entered, release);
-
-        public static ManualResetEvent Start()
-        {
-            var entered = new ManualResetEvent(false);
-            var release = new ManualResetEvent(false);
-            Drop(entered, release);
-            while (!entered.WaitOne(10)) GC.Collect();
-            return release;
-        }
     }
 
     static string Lpstat()
