@@ -244,7 +244,7 @@ namespace printCardOCX
         {
             PrintDocument PrintDoc = new PrintDocument();
             PrintDoc.PrintController = new StandardPrintController(); //去掉打印进度条
-            PrintDoc.PrintPage += new PrintPageEventHandler(this.PrintPage1);
+            PrintDoc.PrintPage += new PrintPageEventHandler(this.PrintPage);
             PrintDoc.PrinterSettings.PrinterName = PrintName;
             PrintDoc.PrinterSettings.Copies = (short)Copies;
             PrintDoc.DefaultPageSettings.Landscape = Landscape;
@@ -253,11 +253,11 @@ namespace printCardOCX
 
             PrintDoc.Print();
 
-            PrintDoc.PrintPage -= new PrintPageEventHandler(this.PrintPage1);
+            PrintDoc.PrintPage -= new PrintPageEventHandler(this.PrintPage);
             // 释放该打印分页核心
         }
         //页面打印
-        private void PrintPage1(object sender, PrintPageEventArgs e)
+        private void PrintPage(object sender, PrintPageEventArgs e)
         {
             e.Graphics.PageUnit = GraphicsUnit.Millimeter;
             e.Graphics.SmoothingMode = SmoothingMode.HighQuality;
