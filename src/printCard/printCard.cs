@@ -433,8 +433,8 @@ namespace printCardOCX
             mtrx.Rotate(angle);
             RectangleF rct = gp.GetBounds(mtrx);
 
-            Bitmap dsrImage = new Bitmap((int)rct.Width, (int)rct.Height, pf);
-            g = System.Drawing.Graphics.FromImage(dsrImage);
+            Bitmap dstImage = new Bitmap((int)rct.Width, (int)rct.Height, pf);
+            g = System.Drawing.Graphics.FromImage(dstImage);
             g.Clear(bkColor);
             g.TranslateTransform(-rct.X, -rct.Y);
             g.RotateTransform(angle);
@@ -443,7 +443,7 @@ namespace printCardOCX
             g.Dispose();
             tmp.Dispose();
 
-            return dsrImage;
+            return dstImage;
 
         }
 
