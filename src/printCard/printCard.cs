@@ -465,9 +465,9 @@ namespace printCardOCX
             {
                 throw ex;
             }
-            catch (ArgumentException ex2)
+            catch (ArgumentException ex)
             {
-                throw ex2;
+                throw ex;
             }
             finally
             {
