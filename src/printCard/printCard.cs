@@ -553,7 +553,7 @@ namespace printCardOCX
         //样式
         public string Content = "";
         public int type = 0;
-        public int typecode = 16;//条码适用
+        public int typecode = (int)BarcodeFormat.CODE_128;//条码适用
         //坐标
         public int x = 0;
         public int y = 0;
