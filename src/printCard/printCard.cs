@@ -277,8 +277,7 @@ namespace printCardOCX
 
             e.Graphics.FillRegion(new SolidBrush(Color.White), e.Graphics.Clip);//绘图区域填充白色           
 
-            StringFormat format;
-            format = new StringFormat();
+            StringFormat format = new StringFormat();
             format.Alignment = StringAlignment.Near;
             RotateText rotateText = new RotateText();
             rotateText.Graphics = e.Graphics;
@@ -388,9 +387,7 @@ namespace printCardOCX
             var writer = new BarcodeWriter();
             writer.Format = BarcodeFormat.QR_CODE;
             writer.Options = options;
-            Bitmap codeBitmap = writer.Write(QRText);
-
-            return codeBitmap;
+            return writer.Write(QRText);
         }
         //条码
         private Bitmap Barcode(string bar,int type) {
@@ -402,9 +399,7 @@ namespace printCardOCX
             var writer = new BarcodeWriter();
             writer.Format = (BarcodeFormat)type;
             writer.Options = options;
-            Bitmap codeBitmap = writer.Write(bar);
-
-            return codeBitmap;
+            return writer.Write(bar);
         }
         #region 旋转扩展
         public Bitmap KiRotate(System.Drawing.Bitmap bmp, float angle, System.Drawing.Color bkColor)
@@ -661,8 +656,7 @@ namespace printCardOCX
                 if (p.Y < minY) minY = p.Y;
                 if (p.Y > maxY) maxY = p.Y;
             }
-            SizeF convertSize = new SizeF(maxX - minX, maxY - minY);
-            return convertSize;
+            return new SizeF(maxX - minX, maxY - minY);
         }
 
         /// <summary>
