@@ -6,7 +6,6 @@ set -euo pipefail
 out=/tmp/CardPrinter.ps
 conf=/etc/cups/cups-files.conf
 grep -q '^FileDevice Yes' "$conf" || { echo 'FileDevice Yes' >> "$conf"; pkill -x cupsd || true; while pgrep -x cupsd > /dev/null; do sleep 0.2; done; }
-pgrep -x cupsd > /dev/null || cupsd
-for i in $(seq 50); do lpstat -r 2>/dev/null | grep -q 'is running' && break; sleep 0.2; done
-lpadmin -p CardPrinter -E -v "file://$out" -P "$(dirname "$0")/CardPrinter.ppd"
+for i in $(seq 100); do lpstat -r 2>/dev/null | grep -q 'is running' && break; pgrep -x cupsd > /dev/null || cupsd || true; sleep 0.2; done
+lpadmin -p CardPrinter -E -v "file://$out" -P "$(dirname "$0")/CardPrinter.ppd" || { tail -n 20 /var/log/cups/error_log; exit 1; }
 echo "CardPrinter prints to $out"
